@@ -66,6 +66,12 @@ public class Tameable : MonoBehaviour
         if (ai != null) ai.m_onConsumedItem += OnConsumedItem;
     }
 
+    private void OnDestroy()
+    {
+        var ai = GetComponent<MonsterAI>();
+        if (ai != null) ai.m_onConsumedItem -= OnConsumedItem;
+    }
+
     public bool IsHungry()
     {
         long last = m_nview.GetZDO().GetLong(s_lastFeeding);

@@ -82,15 +82,17 @@ public static class Hote
         return bete;
     }
 
+    private const float Image = 0.05f;
+
     public static void Secondes(float duree)
     {
-        for (float fin = Time.time + duree; Time.time < fin;) Engine.RunFrame();
+        for (float fin = Time.time + duree; Time.time < fin;) Engine.RunFrame(Image);
     }
 
     // Des frames jusqu'à ce que la condition tienne, au plus la durée donnée ; vrai si elle tient.
     public static bool Jusqua(Func<bool> condition, float duree)
     {
-        for (float fin = Time.time + duree; Time.time < fin; Engine.RunFrame())
+        for (float fin = Time.time + duree; Time.time < fin; Engine.RunFrame(Image))
             if (condition()) return true;
         return condition();
     }
