@@ -110,8 +110,6 @@ namespace UnityEngine
 
         public void InvokeRepeating(string methodName, float time, float repeatRate) =>
             Engine.Appels.Add(new Engine.Appel { Cible = this, Methode = methodName, Echeance = Time.time + time, Periode = repeatRate });
-
-        public void CancelInvoke() => Engine.Appels.RemoveAll(a => a.Cible == this);
     }
 
     // Calls the engine's messages by name, as the engine does, on the components whose state changed.

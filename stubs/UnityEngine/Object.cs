@@ -31,7 +31,6 @@ namespace UnityEngine
         }
 
         public virtual string name { get => nom; set => nom = value ?? ""; }
-        public int GetInstanceID() => id;
 
         public static bool operator ==(Object a, Object b)
         {

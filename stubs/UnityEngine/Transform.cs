@@ -21,7 +21,6 @@ namespace UnityEngine
 
         public Transform root => parent_ == null ? this : parent_.root;
         public int childCount => enfants.Count;
-        public Transform GetChild(int index) => enfants[index];
         public IEnumerator GetEnumerator() => enfants.ToArray().GetEnumerator();
 
         public void SetParent(Transform p, bool worldPositionStays = true)
@@ -77,8 +76,6 @@ namespace UnityEngine
         public Vector3 lossyScale => parent_ == null ? localScale : Vector3.Scale(parent_.lossyScale, localScale);
 
         public Vector3 forward => rotation * Vector3.forward;
-        public Vector3 right => rotation * Vector3.right;
-        public Vector3 up => rotation * Vector3.up;
 
         public Vector3 TransformPoint(Vector3 p) => localToWorldMatrix.MultiplyPoint3x4(p);
         public Vector3 InverseTransformPoint(Vector3 p) => worldToLocalMatrix.MultiplyPoint3x4(p);

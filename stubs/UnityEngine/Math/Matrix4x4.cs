@@ -40,7 +40,6 @@ namespace UnityEngine
         private static int Index(int row, int column) =>
             row >= 0 && row < 4 && column >= 0 && column < 4 ? row + column * 4 : throw new IndexOutOfRangeException("Invalid matrix index.");
 
-        public static Matrix4x4 zero => new Matrix4x4();
         public static Matrix4x4 identity => new Matrix4x4 { m00 = 1f, m11 = 1f, m22 = 1f, m33 = 1f };
 
         // T * R * S.
@@ -71,29 +70,10 @@ namespace UnityEngine
             m10 * p.x + m11 * p.y + m12 * p.z + m13,
             m20 * p.x + m21 * p.y + m22 * p.z + m23);
 
-        public Vector3 MultiplyPoint(Vector3 p)
-        {
-            Vector3 v = MultiplyPoint3x4(p);
-            float w = 1f / (m30 * p.x + m31 * p.y + m32 * p.z + m33);
-            return new Vector3(v.x * w, v.y * w, v.z * w);
-        }
-
         public Vector3 MultiplyVector(Vector3 v) => new Vector3(
             m00 * v.x + m01 * v.y + m02 * v.z,
             m10 * v.x + m11 * v.y + m12 * v.z,
             m20 * v.x + m21 * v.y + m22 * v.z);
-
-        public Matrix4x4 transpose
-        {
-            get
-            {
-                var r = new Matrix4x4();
-                for (int i = 0; i < 4; i++)
-                    for (int j = 0; j < 4; j++)
-                        r[i, j] = this[j, i];
-                return r;
-            }
-        }
 
         // General inverse by Gauss-Jordan elimination with partial pivoting; zero matrix if singular.
         public Matrix4x4 inverse
@@ -107,12 +87,12 @@ namespace UnityEngine
                     for (int j = 0; j < 4; j++) { a[i, j] = this[i, j]; scale = Math.Max(scale, Math.Abs(a[i, j])); }
                     a[i, i + 4] = 1;
                 }
-                if (scale == 0) return zero;
+                if (scale == 0) return new Matrix4x4();
                 for (int c = 0; c < 4; c++)
                 {
                     int p = c;
                     for (int i = c + 1; i < 4; i++) if (Math.Abs(a[i, c]) > Math.Abs(a[p, c])) p = i;
-                    if (Math.Abs(a[p, c]) <= scale * 1e-12) return zero;
+                    if (Math.Abs(a[p, c]) <= scale * 1e-12) return new Matrix4x4();
                     for (int j = 0; j < 8; j++) { double t = a[c, j]; a[c, j] = a[p, j]; a[p, j] = t; }
                     double inv = 1.0 / a[c, c];
                     for (int j = 0; j < 8; j++) a[c, j] *= inv;

@@ -15,7 +15,7 @@ namespace UnityEngine
 
         public static Quaternion identity => new Quaternion(0f, 0f, 0f, 1f);
 
-        public static Quaternion AngleAxis(float angle, Vector3 axis)
+        private static Quaternion AngleAxis(float angle, Vector3 axis)
         {
             Vector3 n = axis.normalized;
             if (n.sqrMagnitude == 0f) return identity;
@@ -27,39 +27,6 @@ namespace UnityEngine
         // Engine order: about Z first, then X, then Y, i.e. q = qy * qx * qz.
         public static Quaternion Euler(float x, float y, float z) =>
             AngleAxis(y, Vector3.up) * AngleAxis(x, Vector3.right) * AngleAxis(z, Vector3.forward);
-        public static Quaternion Euler(Vector3 euler) => Euler(euler.x, euler.y, euler.z);
-
-        public Vector3 eulerAngles
-        {
-            get
-            {
-                // With R = Ry*Rx*Rz: m12 = -sin(x), m02/m22 give y, m10/m11 give z.
-                double xx = x * x, yy = y * y, zz = z * z;
-                double m12 = 2.0 * (y * z - w * x);
-                double ex, ey, ez;
-                if (Math.Abs(m12) < 0.999999)
-                {
-                    ex = Math.Asin(-m12);
-                    ey = Math.Atan2(2.0 * (x * z + w * y), 1.0 - 2.0 * (xx + yy));
-                    ez = Math.Atan2(2.0 * (x * y + w * z), 1.0 - 2.0 * (xx + zz));
-                }
-                else
-                {
-                    // Gimbal lock: put the whole turn on y, none on z.
-                    ex = m12 < 0 ? Math.PI / 2 : -Math.PI / 2;
-                    ey = Math.Atan2(-2.0 * (x * z - w * y), 1.0 - 2.0 * (yy + zz));
-                    ez = 0.0;
-                }
-                return new Vector3(Deg360(ex), Deg360(ey), Deg360(ez));
-            }
-        }
-
-        private static float Deg360(double rad)
-        {
-            double d = rad * (180.0 / Math.PI) % 360.0;
-            if (d < 0) d += 360.0;
-            return d >= 360.0 ? 0f : (float)d;
-        }
 
         public static Quaternion LookRotation(Vector3 forward) => LookRotation(forward, Vector3.up);
 
@@ -72,8 +39,8 @@ namespace UnityEngine
             if (r.sqrMagnitude < 1e-12f)
             {
                 // upwards is parallel to forward: pick any right-vector perpendicular to forward.
-                r = Vector3.ProjectOnPlane(Vector3.right, f);
-                if (r.sqrMagnitude < 1e-6f) r = Vector3.ProjectOnPlane(Vector3.forward, f);
+                r = Vector3.right - f * Vector3.Dot(Vector3.right, f);
+                if (r.sqrMagnitude < 1e-6f) r = Vector3.forward - f * Vector3.Dot(Vector3.forward, f);
             }
             r = r.normalized;
             Vector3 u = Vector3.Cross(f, r);
@@ -123,8 +90,6 @@ namespace UnityEngine
             float d = Math.Min(Math.Abs(Dot(a, b)), 1f);
             return d > 0.999999f ? 0f : (float)(Math.Acos(d) * 2.0 * (180.0 / Math.PI));
         }
-
-        public static Quaternion Slerp(Quaternion a, Quaternion b, float t) => SlerpUnclamped(a, b, Mathf.Clamp01(t));
 
         private static Quaternion SlerpUnclamped(Quaternion a, Quaternion b, float t)
         {

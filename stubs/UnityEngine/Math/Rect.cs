@@ -16,11 +16,6 @@ namespace UnityEngine
         public float height { get => m_Height; set => m_Height = value; }
         public float xMin => m_XMin;
         public float yMin => m_YMin;
-        public float xMax => m_XMin + m_Width;
-        public float yMax => m_YMin + m_Height;
-        public Vector2 center => new Vector2(m_XMin + m_Width * 0.5f, m_YMin + m_Height * 0.5f);
 
-        // Min edges inclusive, max edges exclusive, like the engine.
-        public bool Contains(Vector2 p) => p.x >= xMin && p.x < xMax && p.y >= yMin && p.y < yMax;
     }
 }
