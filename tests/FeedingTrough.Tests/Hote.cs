@@ -70,7 +70,7 @@ public static class Hote
         return auge.GetComponent<Auge>();
     }
 
-    public static Inventory Inventaire(Component c) => c.GetComponent<Container>().GetInventory();
+    public static Inventory Inventaire(Component c) => Inventaire(c.gameObject);
     public static Inventory Inventaire(GameObject g) => g.GetComponent<Container>().GetInventory();
 
     public static int Nombre(Component auge, string item) => Inventaire(auge).GetItem(item)?.m_stack ?? 0;
