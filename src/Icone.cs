@@ -14,8 +14,8 @@ namespace FeedingTrough
         public static Sprite Rendre(GameObject modele, Vector3 directionVue, string nom,
             List<Zone> zones)
         {
-            // A cadrage of 0.62 scales the bounds' half-diagonal into the camera's half-height, so
-            // the view covers a little more than the model.
+            // A cadrage of 0.62 scales the bounds' diagonal into the camera's half-height, so the
+            // view covers a little more than the model.
             Texture2D image = Photo(modele, directionVue, 128, nom, zones, 0.62f);
             if (image == null) return null;
             return Sprite.Create(image, new Rect(0, 0, image.width, image.height),
@@ -23,7 +23,7 @@ namespace FeedingTrough
         }
 
         /// Photo orthographique du modèle vu depuis directionVue, fond transparent.
-        /// cadrage : part de la taille des bornes que couvre la vue.
+        /// cadrage : part de la taille des bornes que couvre la demi-vue.
         public static Texture2D Photo(GameObject modele, Vector3 directionVue, int taille, string nom,
             List<Zone> zones, float cadrage)
         {
@@ -92,7 +92,7 @@ namespace FeedingTrough
                 camera.renderingPath = RenderingPath.Forward;
                 camera.allowHDR = false;
                 camera.allowMSAA = false;
-                camera.orthographicSize = bornes.extents.magnitude * cadrage;
+                camera.orthographicSize = bornes.size.magnitude * cadrage;
                 camera.nearClipPlane = 0.01f;
                 // The camera stands 6 units from the bounds centre. A far plane of 30 covers
                 // models up to about 24 units deep behind the centre.

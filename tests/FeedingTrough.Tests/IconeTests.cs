@@ -10,7 +10,7 @@ public class IconeTests
     private static readonly Vector3 Vue = new(0.9f, 0.85f, -1.1f);
 
     [Fact]
-    public void Chaque_auge_a_pour_icone_son_modele_garni_opaque_au_centre_et_transparent_aux_coins()
+    public void Chaque_auge_a_pour_icone_son_modele_garni_opaque_au_centre_et_transparent_tout_autour()
     {
         Hote.Monde();
         foreach (var id in Modeles.Ids)
@@ -20,7 +20,9 @@ public class IconeTests
             Assert.Equal((128, 128), (icone.texture.width, icone.texture.height));
             var pixels = icone.texture.GetPixels32();
             Assert.Equal(255, pixels[64 * 128 + 64].a);
-            Assert.All(new[] { 0, 127, 127 * 128, 128 * 128 - 1 }, i => Assert.Equal(0, pixels[i].a));
+            // Le modèle tient tout entier dans l'image : aucun pixel du bord n'est couvert.
+            var bord = Enumerable.Range(0, 128).SelectMany(i => new[] { i, 127 * 128 + i, i * 128, i * 128 + 127 });
+            Assert.All(bord, i => Assert.Equal(0, pixels[i].a));
         }
     }
 
