@@ -65,7 +65,7 @@ namespace FeedingTrough
             {
                 // OrphanedEntries is not public; if the property cannot be found or has another
                 // type the cleanup simply does nothing.
-                var obsoletes = HarmonyLib.AccessTools.Property(typeof(ConfigFile), "OrphanedEntries")?
+                var obsoletes = AccessTools.Property(typeof(ConfigFile), "OrphanedEntries")?
                     .GetValue(Config) as Dictionary<ConfigDefinition, string>;
                 if (obsoletes == null)
                 {
@@ -186,8 +186,8 @@ namespace FeedingTrough
         private static void AjouterAuMarteau()
         {
             var marteau = ObjectDB.instance != null ? ObjectDB.instance.GetItemPrefab("Hammer") : null;
-            var ordre = marteau != null ? marteau.GetComponent<ItemDrop>().m_itemData.m_shared.m_buildPieces : null;
-            if (ordre == null)
+            var table = marteau != null ? marteau.GetComponent<ItemDrop>().m_itemData.m_shared.m_buildPieces : null;
+            if (table == null)
             {
                 return;
             }
@@ -206,9 +206,9 @@ namespace FeedingTrough
                         : new Piece.Requirement[0];
                 }
 
-                if (!ordre.m_pieces.Contains(piece))
+                if (!table.m_pieces.Contains(piece))
                 {
-                    ordre.m_pieces.Add(piece);
+                    table.m_pieces.Add(piece);
                 }
             }
         }
@@ -254,10 +254,10 @@ namespace FeedingTrough
             boite.size = forme.TailleBoite;
 
             // Toute la pièce prend le calque du coffre, sauf l'eau qui passe sur le calque de l'eau.
-            int vue = LayerMask.NameToLayer("Water");
+            int calqueEau = LayerMask.NameToLayer("Water");
             foreach (var t in piece.GetComponentsInChildren<Transform>(true))
             {
-                t.gameObject.layer = t.name == "eau" && vue >= 0 ? vue : source.layer;
+                t.gameObject.layer = t.name == "eau" && calqueEau >= 0 ? calqueEau : source.layer;
             }
 
             // L'inventaire de l'auge : trois cases sur deux, vide au départ.
@@ -272,18 +272,18 @@ namespace FeedingTrough
             // An empty drop table keeps a new trough from spawning with chest loot.
             stockage.m_defaultItems = new DropTable();
 
-            var conseil = piece.GetComponent<Piece>();
-            conseil.m_name = Textes.Jeton(id + "_nom");
+            var fiche = piece.GetComponent<Piece>();
+            fiche.m_name = Textes.Jeton(id + "_nom");
             // The description is chosen once, when the piece is created, so changing
             // FeedWildAnimals takes effect on the next registration.
-            conseil.m_description = Textes.Jeton(NourrirSauvages.Value ? "desc_sauvages" : "desc");
-            conseil.m_category = Piece.PieceCategory.Furniture;
-            conseil.m_resources = ObjectDB.instance != null && ObjectDB.instance.GetItemPrefab("Wood") != null
+            fiche.m_description = Textes.Jeton(NourrirSauvages.Value ? "desc_sauvages" : "desc");
+            fiche.m_category = Piece.PieceCategory.Furniture;
+            fiche.m_resources = ObjectDB.instance != null && ObjectDB.instance.GetItemPrefab("Wood") != null
                 ? Couts(id)
                 : new Piece.Requirement[0];
 
             // L'icône du menu de construction montre la forme de l'auge.
-            conseil.m_icon = Icone.Rendre(forme.Visuel, new Vector3(0.9f, 0.85f, -1.1f), piece.name, forme.Zones) ?? conseil.m_icon;
+            fiche.m_icon = Icone.Rendre(forme.Visuel, new Vector3(0.9f, 0.85f, -1.1f), piece.name, forme.Zones) ?? fiche.m_icon;
 
             // Neuve, usée ou cassée, la pièce garde la même forme.
             var usure = piece.GetComponent<WearNTear>();
@@ -299,11 +299,11 @@ namespace FeedingTrough
 
             // Shapes are indexed by prefab name so that placed instances can find theirs again.
             Auge.Formes[piece.name] = forme;
-            var zone = piece.AddComponent<Auge>();
-            zone.CentreBoite = forme.CentreBoite;
-            zone.TailleBoite = forme.TailleBoite;
-            zone.Ronde = forme.Ronde;
-            zone.Zones = forme.Zones;
+            var auge = piece.AddComponent<Auge>();
+            auge.CentreBoite = forme.CentreBoite;
+            auge.TailleBoite = forme.TailleBoite;
+            auge.Ronde = forme.Ronde;
+            auge.Zones = forme.Zones;
 
             return piece;
         }
@@ -331,11 +331,11 @@ namespace FeedingTrough
         private static Piece.Requirement[] Ingredients(params (string nom, int quantite)[] liste)
         {
             return liste
-                .Select(i => (piece: ObjectDB.instance?.GetItemPrefab(i.nom), i.quantite))
-                .Where(i => i.piece != null)
+                .Select(i => (objet: ObjectDB.instance?.GetItemPrefab(i.nom), i.quantite))
+                .Where(i => i.objet != null)
                 .Select(i => new Piece.Requirement
                 {
-                    m_resItem = i.piece.GetComponent<ItemDrop>(),
+                    m_resItem = i.objet.GetComponent<ItemDrop>(),
                     m_amount = i.quantite,
                     m_recover = true
                 })
