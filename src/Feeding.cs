@@ -246,9 +246,9 @@ namespace FeedingTrough
             Func<Vector3, Vector3> Local = p =>
                 inverse * (c.transform.TransformPoint(p) - animal.position);
 
-            Vector3 generalisation = c.transform.lossyScale;
-            float echelle = Mathf.Max(Mathf.Abs(generalisation.x),
-                Mathf.Abs(generalisation.y), Mathf.Abs(generalisation.z));
+            Vector3 echelles = c.transform.lossyScale;
+            float echelle = Mathf.Max(Mathf.Abs(echelles.x),
+                Mathf.Abs(echelles.y), Mathf.Abs(echelles.z));
             List<Vector3> points = new List<Vector3>(8);
             float rayon = 0f;
             if (c is CapsuleCollider capsule)
@@ -339,10 +339,10 @@ namespace FeedingTrough
             // that can only be reached across a gap, even a nearer one.
             Vector3 ici = ai.transform.position;
             float portee = Plugin.Portee.Value;
-            Auge choisie = null, worst = null;
+            Auge choisie = null, secours = null;
             // Le classement suit la distance réelle au bord de l'auge, pas son centre.
             float distance = float.MaxValue;
-            float worstDistance = float.MaxValue;
+            float distanceSecours = float.MaxValue;
 
             foreach (Auge auge in Auge.Toutes)
             {
@@ -356,19 +356,19 @@ namespace FeedingTrough
                 if (auge.NourriturePour(ai.m_consumeItems) == null)
                     continue;
 
-                Vector3 He = auge.PlaceRepas(ici, e.Rayon);
-                if (Chemin.Invoke(ai, He))
+                Vector3 place = auge.PlaceRepas(ici, e.Rayon);
+                if (Chemin.Invoke(ai, place))
                 {
                     choisie = auge;
                     distance = d;
                 }
-                else if (d < worstDistance && AtteignableAuTravers(ai, e, auge, ici, He))
+                else if (d < distanceSecours && AtteignableAuTravers(ai, e, auge, ici, place))
                 {
-                    worst = auge;
-                    worstDistance = d;
+                    secours = auge;
+                    distanceSecours = d;
                 }
             }
-            return choisie ?? worst;
+            return choisie ?? secours;
         }
 
         private static bool AtteignableAuTravers(MonsterAI ai, Envie e, Auge auge,
