@@ -126,7 +126,7 @@ namespace FeedingTrough
       float ext = 0.3575f;                          // côté de l'enveloppe
       // 0.3575 - 0.0225 - 0.055 = 0.28: the posts of radius 0.055 sit just inside the side planks,
       // half of whose 0.045 thickness lies inside the outer line.
-      float int200 = ext - 0.0225f - 0.055f;        // ligne des poteaux
+      float lignePoteaux = ext - 0.0225f - 0.055f;  // ligne des poteaux
       // With L = 1.4 this is 0.645, the inside half-length once the end plank thickness and a
       // small gap are removed.
       float xc = demiL - 0.045f - 0.01f;            // demi-longueur du compartiment
@@ -135,7 +135,7 @@ namespace FeedingTrough
       // Poteaux ronds aux quatre coins.
       foreach (float x in new[] { -1f, 1f })
       foreach (float z in new[] { -1f, 1f })
-        Rondin(t, new Vector3(x * (demiL - 0.07f), 0f, z * int200), new Vector3(x * (demiL - 0.07f), 0.47f, z * int200), 0.11f);
+        Rondin(t, new Vector3(x * (demiL - 0.07f), 0f, z * lignePoteaux), new Vector3(x * (demiL - 0.07f), 0.47f, z * lignePoteaux), 0.11f);
 
       // Planches de côté et d'about, sur deux hauteurs.
       foreach (float h in new[] { 0.155f, 0.335f })
@@ -219,15 +219,15 @@ namespace FeedingTrough
         m.Quad(1, new Vector3(x0 * xi, 0.43f, -ligneExt), new Vector3(x0 * demiL, 0.43f, -ligneExt), new Vector3(x0 * demiL, 0.43f, ligneExt), new Vector3(x0 * xi, 0.43f, ligneExt),
           new Vector2(0f, -ligneExt / 0.7f), new Vector2(0.114285715f, -ligneExt / 0.7f), new Vector2(0.114285715f, ligneExt / 0.7f), new Vector2(0f, ligneExt / 0.7f), Vector3.up);
         // Paroi de bout du creux.
-        List<Vector3> ext = new List<Vector3>();
-        for (int k = 0; k <= 16; k++) ext.Add(PointCoque(x0 * xi, interieur, Mathf.Lerp(-phiInt, phiInt, k / 16f)));
-        m.Eventail(1, new Vector3(x0 * xi, 0.36f, 0f), ext, p => new Vector2(p.z / 0.7f, p.y / 0.7f), new Vector3(-x0, 0f, 0f));
+        List<Vector3> creux = new List<Vector3>();
+        for (int k = 0; k <= 16; k++) creux.Add(PointCoque(x0 * xi, interieur, Mathf.Lerp(-phiInt, phiInt, k / 16f)));
+        m.Eventail(1, new Vector3(x0 * xi, 0.36f, 0f), creux, p => new Vector2(p.z / 0.7f, p.y / 0.7f), new Vector3(-x0, 0f, 0f));
         // Plan d'about : la section du tronc, avec ses cernes.
-        List<Vector3> dem = new List<Vector3>();
-        for (int k = 0; k <= 20; k++) dem.Add(PointCoque(x0 * demiL, rayon, Mathf.Lerp(-phiExt, phiExt, k / 20f)));
+        List<Vector3> section = new List<Vector3>();
+        for (int k = 0; k <= 20; k++) section.Add(PointCoque(x0 * demiL, rayon, Mathf.Lerp(-phiExt, phiExt, k / 20f)));
         // Texture coordinates map the cross-section onto the ring-pattern area of the texture,
         // shrunk to 95% so the edge of the section stays inside the rings.
-        m.Eventail(2, new Vector3(x0 * demiL, 0.36f, 0f), dem, p => Materiaux.CentreCernes + new Vector2(p.z, p.y - 0.36f) / rayon * Materiaux.RayonCernes * 0.95f, new Vector3(x0, 0f, 0f));
+        m.Eventail(2, new Vector3(x0 * demiL, 0.36f, 0f), section, p => Materiaux.CentreCernes + new Vector2(p.z, p.y - 0.36f) / rayon * Materiaux.RayonCernes * 0.95f, new Vector3(x0, 0f, 0f));
       }
 
       // Material order follows the submesh indices: 0 is the bark outside, 1 the bare wood of the
@@ -239,14 +239,14 @@ namespace FeedingTrough
         Rondin(t, new Vector3(x * 0.46f, 0.05f, -0.3f), new Vector3(x * 0.46f, 0.05f, 0.3f), 0.10f);
 
       // Couche de paille dans le creux.
-      float liN = 0.36f - haut;
-      // 0.050624996 is 0.225 squared, the inner radius of the hollow; this gives the half-width of
-      // the chord at the straw's height. With liN = 0.29 the offset from the axis is 0.07, so
+      float niveauPaille = 0.36f - haut;
+      // This gives the half-width of the hollow's chord at the straw's height. With niveauPaille =
+      // 0.29 the offset from the axis is 0.07, so
       // sqrt(0.050625 - 0.0049) ≈ 0.2138, minus 0.012 gives about 0.202.
-      float egr = Mathf.Sqrt(0.050624996f - (0.36f - liN) * (0.36f - liN)) - 0.012f;
-      Zone z = new Zone { Centre = new Vector3(0f, liN, 0f), Demi = new Vector2(xi - 0.01f, egr) };
+      float demiCorde = Mathf.Sqrt(interieur * interieur - (0.36f - niveauPaille) * (0.36f - niveauPaille)) - 0.012f;
+      Zone z = new Zone { Centre = new Vector3(0f, niveauPaille, 0f), Demi = new Vector2(xi - 0.01f, demiCorde) };
       LitDePaille(t, z, 0f, 2);
-      g.Zones.Add(new Zone { Centre = z.Centre + Vector3.up * 0.02f, Demi = new Vector2(xi - 0.03f, egr - 0.03f) });
+      g.Zones.Add(new Zone { Centre = z.Centre + Vector3.up * 0.02f, Demi = new Vector2(xi - 0.03f, demiCorde - 0.03f) });
 
       g.CentreBoite = new Vector3(0f, 0.215f, 0f);
       g.TailleBoite = new Vector3(1.45f, 0.43f, 0.58f);
