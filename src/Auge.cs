@@ -108,10 +108,10 @@ namespace FeedingTrough
                 }
                 cible = clampe + ecart.normalized * distance;
             }
-            var au = transform.TransformPoint(cible + new Vector3(CentreBoite.x, 0f, CentreBoite.z));
+            var point = transform.TransformPoint(cible + new Vector3(CentreBoite.x, 0f, CentreBoite.z));
             // Height is forced to the bottom of the box, whatever the height of depuis.
-            au.y = Bas;
-            return au;
+            point.y = Bas;
+            return point;
         }
 
         /// Premier item du contenu dont un prefab est dans la liste.

@@ -73,7 +73,7 @@ public static class Garniture
                 // The yaw and the tilt of at most 8 degrees either way are applied after the
                 // lay-flat rotation, so the thinnest axis stays close to vertical.
                 Quaternion rotation = Quaternion.Euler(0f, (float)h.NextDouble() * 360f, ((float)h.NextDouble() - .5f) * 16f) * couche;
-                Vector3 base0 = BasApresRotation(boite, rotation, out Vector2 demiEmprise);
+                Vector3 bas = BasApresRotation(boite, rotation, out Vector2 demiEmprise);
                 // Clamping happens after the spacing test, so a pushed-back item may end up closer
                 // to its neighbours than the target spacing.
                 position = Contenir(zone, position, demiEmprise);
@@ -82,7 +82,7 @@ public static class Garniture
                 objet.transform.localRotation = rotation;
                 // Subtracting the lowest point sets the bottom of the box on the chosen height,
                 // and the extra 0.015 sinks it slightly so it does not seem to float.
-                objet.transform.localPosition = position - base0 + Vector3.down * 0.015f;
+                objet.transform.localPosition = position - bas + Vector3.down * 0.015f;
             }
         }
     }
@@ -178,10 +178,10 @@ public static class Garniture
             }
 
             // Le visuel est pris sous « attach » quand le prefab en a un, sinon à sa racine.
-            Transform zone = prefab.transform.Find("attach") ?? prefab.transform;
+            Transform visuel = prefab.transform.Find("attach") ?? prefab.transform;
             var objet = new GameObject(prefab.name + "_garniture");
             objet.transform.SetParent(reserve, false);
-            GameObject copie = Object.Instantiate(zone.gameObject, objet.transform, false);
+            GameObject copie = Object.Instantiate(visuel.gameObject, objet.transform, false);
             copie.transform.localPosition = Vector3.zero;
             copie.transform.localRotation = Quaternion.identity;
             // The scale is multiplied rather than replaced, which keeps any non-uniform scale the

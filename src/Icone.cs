@@ -27,7 +27,7 @@ namespace FeedingTrough
         public static Texture2D Photo(GameObject modele, Vector3 directionVue, int taille, string nom,
             List<Zone> zones, float cadrage)
         {
-            GameObject posee = null, racineCentrage = null, racine = null, racineAppoint = null;
+            GameObject posee = null, racineLumiere = null, racineCamera = null, racineAppoint = null;
             RenderTexture rt = null;
             try
             {
@@ -63,13 +63,13 @@ namespace FeedingTrough
                 foreach (Renderer r in rendus) bornes.Encapsulate(r.bounds);
 
                 // Lumière principale, venant d'en haut et de côté.
-                racineCentrage = new GameObject(nom + "_IconeLumiere");
-                Light lumiere = racineCentrage.AddComponent<Light>();
+                racineLumiere = new GameObject(nom + "_IconeLumiere");
+                Light lumiere = racineLumiere.AddComponent<Light>();
                 lumiere.type = LightType.Directional;
                 lumiere.intensity = 1.4f;
                 // int.MinValue is the single bit 1 << 31, that is, layer 31 only.
                 lumiere.cullingMask = int.MinValue;
-                racineCentrage.transform.rotation =
+                racineLumiere.transform.rotation =
                     Quaternion.LookRotation(-directionVue + Vector3.down * 1.2f + Vector3.left * 0.6f);
 
                 // Lumière d'appoint, plus faible, depuis l'autre côté.
@@ -82,8 +82,8 @@ namespace FeedingTrough
                     Quaternion.LookRotation(directionVue + Vector3.down * 0.3f);
 
                 // Orthographique : une projection sans point de fuite.
-                racine = new GameObject(nom + "_IconeCamera");
-                var camera = racine.AddComponent<Camera>();
+                racineCamera = new GameObject(nom + "_IconeCamera");
+                var camera = racineCamera.AddComponent<Camera>();
                 // Disabled so the camera renders only on the explicit Render calls.
                 camera.enabled = false;
                 camera.cullingMask = int.MinValue;
@@ -97,8 +97,8 @@ namespace FeedingTrough
                 // The camera stands 6 units from the bounds centre. A far plane of 30 covers
                 // models up to about 24 units deep behind the centre.
                 camera.farClipPlane = 30f;
-                racine.transform.position = bornes.center + directionVue.normalized * 6f;
-                racine.transform.LookAt(bornes.center);
+                racineCamera.transform.position = bornes.center + directionVue.normalized * 6f;
+                racineCamera.transform.LookAt(bornes.center);
 
                 // The pooled texture must be released, which finally always does.
                 rt = RenderTexture.GetTemporary(taille, taille, 24, RenderTextureFormat.ARGB32);
@@ -161,7 +161,7 @@ namespace FeedingTrough
             finally
             {
                 if (rt != null) RenderTexture.ReleaseTemporary(rt);
-                foreach (GameObject o in new[] { posee, racine, racineCentrage, racineAppoint })
+                foreach (GameObject o in new[] { posee, racineCamera, racineLumiere, racineAppoint })
                     if (o != null) UnityEngine.Object.DestroyImmediate(o);
             }
         }
