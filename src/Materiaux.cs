@@ -46,8 +46,8 @@ public static class Materiaux
 
         if (Planche == null || Bois == null || Rondin == null || Ecorce == null || Paille == null)
         {
-            // Rondin is tested above but has no flag here, so the message gets only three
-            // found/missing flags before the prefab descriptions.
+            // Ecorce is tested above but has no flag here: Chercher finds it together with Rondin,
+            // so the log flag stands for both before the prefab descriptions.
             object[] journal = { Planche != null, Bois != null, Rondin != null, Paille != null, string.Join(" ; ", Indispensables.Select(Decrire)) };
             if (!DeSecours())
             {
@@ -87,7 +87,7 @@ public static class Materiaux
             // First choice is a part whose mesh and material both carry the expected names once
             // "(Clone)"/"(Instance)" suffixes are stripped; a null name matches any mesh, or takes
             // the first material.
-            if (MemeMaillage(m) && CeuxDuPrefab(materiaux) != null) return (m, CeuxDuPrefab(materiaux));
+            if (MemeMaillage(m) && MateriauAttendu(materiaux) != null) return (m, MateriauAttendu(materiaux));
         }
 
         // Optional pieces (deSecours false) never accept a partial match or the largest part, so
@@ -95,7 +95,7 @@ public static class Materiaux
         if (deSecours && maillage != null && materiau != null)
         {
             foreach (var (m, materiaux) in morceaux) if (MemeMaillage(m)) return Remplace(prefab, m, materiaux[0]);
-            foreach (var (m, materiaux) in morceaux) if (CeuxDuPrefab(materiaux) != null) return Remplace(prefab, m, CeuxDuPrefab(materiaux));
+            foreach (var (m, materiaux) in morceaux) if (MateriauAttendu(materiaux) != null) return Remplace(prefab, m, MateriauAttendu(materiaux));
         }
 
         // Next, assets loaded anywhere in memory are searched by name; with no mesh name only the
@@ -116,7 +116,7 @@ public static class Materiaux
         return (null, null);
 
         bool MemeMaillage(Mesh m) => maillage == null || NomDOrigine(m.name) == maillage;
-        Material CeuxDuPrefab(Material[] m) => materiau != null ? m.FirstOrDefault(x => NomDOrigine(x.name) == materiau) : m[0];
+        Material MateriauAttendu(Material[] m) => materiau != null ? m.FirstOrDefault(x => NomDOrigine(x.name) == materiau) : m[0];
     }
 
     static List<(Mesh maillage, Material[] materiaux)> Morceaux(string prefab) => Morceaux(ZNetScene.instance != null ? ZNetScene.instance.GetPrefab(prefab) : null);
