@@ -31,18 +31,13 @@ public static class Materiaux
         if (Bois != null) return true;
         Remplacements.Clear();
 
-        var (mPlanche, mBois) = Chercher("wood_floor", "Cube_Cube_Material", "woodwall");
-        Planche = mPlanche;
-        Bois = mBois;
-        var (mRondin, mEcorce) = Chercher("wood_pole_log", "VerticalLog", "logwall");
-        Rondin = mRondin;
-        Ecorce = mEcorce;
+        (Planche, Bois) = Chercher("wood_floor", "Cube_Cube_Material", "woodwall");
+        (Rondin, Ecorce) = Chercher("wood_pole_log", "VerticalLog", "logwall");
         Paille = Chercher("wood_roof", null, "straw_roof").Item2;
 
         Eau = Chercher("piece_bathtub", null, "water_hottub", false).Item2;
         Tonneau = Chercher("barrell", null, "barrel_iron", false).Item2;
-        var (mPierre, mPierreMat) = Chercher("stone_wall_1x1", "Cube.006_Cube.003", null, false);
-        BlocPierre = mPierre; Pierre = mPierreMat;
+        (BlocPierre, Pierre) = Chercher("stone_wall_1x1", "Cube.006_Cube.003", null, false);
 
         if (Planche == null || Bois == null || Rondin == null || Ecorce == null || Paille == null)
         {
