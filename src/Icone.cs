@@ -67,8 +67,8 @@ namespace FeedingTrough
                 Light lumiere = racineLumiere.AddComponent<Light>();
                 lumiere.type = LightType.Directional;
                 lumiere.intensity = 1.4f;
-                // int.MinValue is the single bit 1 << 31, that is, layer 31 only.
-                lumiere.cullingMask = int.MinValue;
+                // Layer 31 only.
+                lumiere.cullingMask = 1 << 31;
                 racineLumiere.transform.rotation =
                     Quaternion.LookRotation(-directionVue + Vector3.down * 1.2f + Vector3.left * 0.6f);
 
@@ -77,7 +77,7 @@ namespace FeedingTrough
                 Light appoint = racineAppoint.AddComponent<Light>();
                 appoint.type = LightType.Directional;
                 appoint.intensity = 0.65f;
-                appoint.cullingMask = int.MinValue;
+                appoint.cullingMask = 1 << 31;
                 racineAppoint.transform.rotation =
                     Quaternion.LookRotation(directionVue + Vector3.down * 0.3f);
 
@@ -86,7 +86,7 @@ namespace FeedingTrough
                 var camera = racineCamera.AddComponent<Camera>();
                 // Disabled so the camera renders only on the explicit Render calls.
                 camera.enabled = false;
-                camera.cullingMask = int.MinValue;
+                camera.cullingMask = 1 << 31;
                 camera.clearFlags = CameraClearFlags.SolidColor;
                 camera.orthographic = true;
                 camera.renderingPath = RenderingPath.Forward;
