@@ -1,6 +1,5 @@
 // Stand-in for the engine's math types, written from what the plug-in calls.
 using System;
-using System.Globalization;
 
 namespace UnityEngine
 {
@@ -32,6 +31,5 @@ namespace UnityEngine
             Encapsulate(bounds.m_Center - bounds.m_Extents);
             Encapsulate(bounds.m_Center + bounds.m_Extents);
         }
-
     }
 }

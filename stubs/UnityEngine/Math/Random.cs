@@ -11,6 +11,5 @@ namespace UnityEngine
 
         // Both ends inclusive.
         public static float Range(float min, float max) => min + (max - min) * value;
-
     }
 }

@@ -16,6 +16,5 @@ namespace UnityEngine
         public float height { get => m_Height; set => m_Height = value; }
         public float xMin => m_XMin;
         public float yMin => m_YMin;
-
     }
 }
