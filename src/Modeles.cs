@@ -241,8 +241,8 @@ namespace FeedingTrough
       // Couche de paille dans le creux.
       float niveauPaille = 0.36f - haut;
       // This gives the half-width of the hollow's chord at the straw's height. With niveauPaille =
-      // 0.29 the offset from the axis is 0.07, so
-      // sqrt(0.050625 - 0.0049) ≈ 0.2138, minus 0.012 gives about 0.202.
+      // 0.29 the offset from the axis is 0.07, so sqrt(0.050625 - 0.0049) ≈ 0.2138, minus 0.012
+      // gives about 0.202.
       float demiCorde = Mathf.Sqrt(interieur * interieur - (0.36f - niveauPaille) * (0.36f - niveauPaille)) - 0.012f;
       Zone z = new Zone { Centre = new Vector3(0f, niveauPaille, 0f), Demi = new Vector2(xi - 0.01f, demiCorde) };
       LitDePaille(t, z, 0f, 2);
